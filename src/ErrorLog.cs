@@ -23,7 +23,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
 
         #region Constructores
 
-        public ErrorLog(Exception ex, string methodName, string methodParameters)
+        public ErrorLog(Exception ex, string methodName, string methodParameters = null)
         {
             // Text that does not start with a brace is wrapped in one, so "a: 'x', b: True"
             // becomes {a: "x", b: true}.

@@ -1,5 +1,4 @@
 using System;
-using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Services;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Net.Http;

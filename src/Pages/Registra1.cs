@@ -1,8 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Services.WebService;
-using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Views;
 using Plugin.Settings;
 using Xamarin.Forms;
 namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages

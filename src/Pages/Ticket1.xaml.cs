@@ -873,7 +873,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
 
 
-                List<UserCategory> catSolicitudes = await userCategoryService.SelectUserCategories();
+                IEnumerable<UserCategory> catSolicitudes = await userCategoryService.SelectUserCategories();
                 foreach (UserCategory tipos in catSolicitudes)
                 {
                     // The key is the category hash and the value is the display text.
