@@ -61,6 +61,10 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
         /// </summary>
         public static string RestUrl = "https://tickets.example/Administration/TicketsApi/";
         public static string UtilitiesApiUrl = "https://utilities.example/Utilities/api/";
+        /// <summary>
+        /// The help-desk API's root, read by the pages that call it; it also ends with a slash.
+        /// </summary>
+        public static string HelpDeskApiUrl = "https://invgate.example/api/v1/";
         public static string ModuleKey = "MELRAVEX.WELLEVIO.Administration.Tickets.Mobile";
     }
 }

@@ -4,6 +4,8 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.CountryService))]
+
 namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
 {
     /// <summary>

@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using System.Text.Json;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.EmailService))]
+
 namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
 {
     /// <summary>

@@ -37,7 +37,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         string correoRegistro = string.Empty;
         string correoUsuario = string.Empty;
         string codigoVerificador = string.Empty;
-        string raizSwAppTickets = "https://tickets.example/api/v1/";
+        string raizSwAppTickets = Helper.HelpDeskApiUrl;
         Dictionary<string, string> catPaises = new Dictionary<string, string>();
         Dictionary<string, string> catTerritorios = new Dictionary<string, string>();
         Dictionary<string, string> catCiudades = new Dictionary<string, string>();

@@ -32,7 +32,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             };
 
             address = string.Empty;
-            raizSwAppTickets = "https://invgate.helpdesk.example/api/v1/";
+            raizSwAppTickets = Helper.HelpDeskApiUrl;
 
             correoUsuario = string.Empty;
             idInvgate = string.Empty;

@@ -44,7 +44,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         Dictionary<string, string> customsArray = new Dictionary<string, string>();
 
         string authData = string.Format("{0}:{1}", "<api-user>", "<api-password>");
-        string rootUrl = "https://invgate.example/api/v1/";
+        string rootUrl = Helper.HelpDeskApiUrl;
         string selectedSolicitudItem;
         string correoUsuario = string.Empty;
         string nombreUsuario = string.Empty;
@@ -66,7 +66,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         string tipoHash = string.Empty;
         string IdSolicitudEnviada = string.Empty;
         string sendIncidentResponse = string.Empty;
-        string raizSwAppTickets = "https://invgate.example/api/v1/";
+        string raizSwAppTickets = Helper.HelpDeskApiUrl;
         Image ImagenFoto = new Image();
 
         Switch switchdatos;

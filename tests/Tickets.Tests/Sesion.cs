@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tickets.Tests
+{
+    /// <summary>
+    /// The app on the Phone stand-in, with settings of its own: a test's touches go through the
+    /// Phone's commands, on the lines of its screen.
+    /// </summary>
+    public sealed class Sesion : IDisposable
+    {
+        public static readonly string Ajustes = Path.Combine(Path.GetTempPath(), "Tickets.Tests.settings.json");
+        public static string Raiz;
+
+        [ModuleInitializer]
+        internal static void Preparar()
+        {
+            Environment.SetEnvironmentVariable("PLUGIN_SETTINGS_FILE", Ajustes);
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            Raiz = $"http://127.0.0.1:{((IPEndPoint)libre.LocalEndpoint).Port}/";
+            libre.Stop();
+            Helper.RestUrl = Raiz + "tickets/";
+            Helper.UtilitiesApiUrl = Raiz + "utilities/";
+            Helper.HelpDeskApiUrl = Raiz + "helpdesk/";
+        }
+
+        public readonly StringWriter Salida = new StringWriter();
+        public readonly Phone.Phone Telefono;
+
+        public Sesion()
+        {
+            File.Delete(Ajustes);
+            Telefono = new Phone.Phone(Salida);
+        }
+
+        public Sesion Iniciar()
+        {
+            Telefono.Start();
+            return this;
+        }
+
+        public string Pagina => Telefono.Top.GetType().Name;
+
+        public string Pantalla => Telefono.Screen();
+
+        /// <summary>The number of the first line of the screen that holds the text.</summary>
+        public int Linea(string texto)
+        {
+            var linea = Pantalla.Split('\n').Skip(1).FirstOrDefault(l => l.Contains(texto));
+            Assert.True(linea != null, $"'{texto}' not on the screen:\n{Pantalla}");
+            return int.Parse(linea.Trim().Split(' ')[0]);
+        }
+
+        public Sesion Hacer(string orden, string texto, string valor = null)
+        {
+            Telefono.Execute($"{orden} {Linea(texto)} {valor}");
+            Assert.Empty(Telefono.Crashes);
+            return this;
+        }
+
+        public void Dispose() => Telefono.Dispose();
+    }
+}
