@@ -124,7 +124,7 @@ namespace Phone
                 Label label => "label " + label.Text?.Replace('\n', ' '),
                 Entry entry => $"entry [{entry.Placeholder}] {entry.Text}",
                 Editor editor => $"editor [{editor.Placeholder}] {editor.Text}",
-                Picker picker => $"picker [{picker.Title}] {string.Join(" |", picker.Items)}" + (picker.SelectedIndex < 0 ? "" : " = " + picker.Items[picker.SelectedIndex].Trim()),
+                Picker picker => $"picker [{picker.Title}] {string.Join(" | ", picker.Items.Select(item => item.Trim()))}" + (picker.SelectedIndex < 0 ? "" : " = " + picker.Items[picker.SelectedIndex].Trim()),
                 Image image => "image " + Describe(image.Source),
                 Button button => "button " + button.Text,
                 Switch toggle => "switch " + (toggle.IsToggled ? "on" : "off"),

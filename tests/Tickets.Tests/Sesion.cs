@@ -4,7 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
 using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile;
+using TicketsServer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,18 +22,34 @@ namespace Tickets.Tests
     {
         public static readonly string Ajustes = Path.Combine(Path.GetTempPath(), "Tickets.Tests.settings.json");
         public static string Raiz;
+        static readonly Lazy<Almacen> servidor = new Lazy<Almacen>(() =>
+        {
+            var datos = new Almacen();
+            Task.Run(() => TicketsServer.Servidor.Crear(new Uri(Raiz).Port, datos).StartAsync()).Wait();
+            return datos;
+        });
+
+        /// <summary>The TicketsServer stand-in, started once for all tests, and what it holds.</summary>
+        public static Almacen Servidor => servidor.Value;
 
         [ModuleInitializer]
         internal static void Preparar()
         {
             Environment.SetEnvironmentVariable("PLUGIN_SETTINGS_FILE", Ajustes);
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            Raiz = $"http://127.0.0.1:{((IPEndPoint)libre.LocalEndpoint).Port}/";
-            libre.Stop();
+            Raiz = RaizLibre();
             Helper.RestUrl = Raiz + "tickets/";
             Helper.UtilitiesApiUrl = Raiz + "utilities/";
             Helper.HelpDeskApiUrl = Raiz + "helpdesk/";
+        }
+
+        /// <summary>A root on a port of this machine where nothing listens.</summary>
+        public static string RaizLibre()
+        {
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            var raiz = $"http://127.0.0.1:{((IPEndPoint)libre.LocalEndpoint).Port}/";
+            libre.Stop();
+            return raiz;
         }
 
         public readonly StringWriter Salida = new StringWriter();
@@ -38,6 +57,7 @@ namespace Tickets.Tests
 
         public Sesion()
         {
+            _ = Servidor;
             File.Delete(Ajustes);
             Telefono = new Phone.Phone(Salida);
         }
@@ -67,6 +87,10 @@ namespace Tickets.Tests
             return this;
         }
 
-        public void Dispose() => Telefono.Dispose();
+        public void Dispose()
+        {
+            Telefono.Dispose();
+            SynchronizationContext.SetSynchronizationContext(null);
+        }
     }
 }
