@@ -80,9 +80,14 @@ namespace Tickets.Tests
             return int.Parse(linea.Trim().Split(' ')[0]);
         }
 
-        public Sesion Hacer(string orden, string texto, string valor = null)
+        public Sesion Hacer(string orden, string texto, string valor = null) => Ordenar($"{orden} {Linea(texto)} {valor}");
+
+        /// <summary>Taps the view on the line after the one with the text (the button over an image).</summary>
+        public Sesion TocarSiguiente(string texto) => Ordenar($"tap {Linea(texto) + 1}");
+
+        public Sesion Ordenar(string orden)
         {
-            Telefono.Execute($"{orden} {Linea(texto)} {valor}");
+            Telefono.Execute(orden);
             Assert.Empty(Telefono.Crashes);
             return this;
         }
