@@ -12,7 +12,7 @@ namespace Phone
     {
         readonly BlockingCollection<(SendOrPostCallback Work, object State, bool Tick)> queue = new BlockingCollection<(SendOrPostCallback, object, bool)>();
         readonly Stopwatch clock = Stopwatch.StartNew();
-        TimeSpan lastWork;
+        TimeSpan lastWork, lastTick;
         int operations;
 
         public MainLoop()
@@ -57,20 +57,27 @@ namespace Phone
                     {
                         Crashed?.Invoke(ex);
                     }
-                    if (!item.Tick)
+                    if (item.Tick)
+                        lastTick = clock.Elapsed;
+                    else
                         lastWork = clock.Elapsed;
                 }
             }
         }
 
         /// <summary>
-        /// Idle: no handler pending and nothing but animation ticks for a moment; a recording keeps
-        /// its handler pending, hence the bound.
+        /// Idle: no handler pending and nothing but animation ticks for a moment, or nothing but
+        /// ticks for three seconds (an endless animation, as while recording, keeps its handler pending).
         /// </summary>
         public void RunUntilIdle(TimeSpan max)
         {
             lastWork = clock.Elapsed;
-            RunUntil(() => operations == 0 && clock.Elapsed - lastWork > TimeSpan.FromMilliseconds(150), max);
+            RunUntil(() =>
+            {
+                var quiet = clock.Elapsed - lastWork;
+                return operations == 0 && quiet > TimeSpan.FromMilliseconds(150)
+                    || quiet > TimeSpan.FromSeconds(3) && clock.Elapsed - lastTick < TimeSpan.FromMilliseconds(100);
+            }, max);
         }
 
         public void RunFor(TimeSpan time)
