@@ -74,12 +74,16 @@ namespace Tickets.Tests
             Assert.Equal("RegistroPasoTres", Settings.EstadoRegistro);
         }
 
-        [Fact]
-        public void LosDatosCompletosRegistranAlUsuario()
+        [Theory]
+        [InlineData("ines@obra.example", false)]
+        [InlineData("iker@obra.example", true)]
+        public void LosDatosCompletosRegistranAlUsuario(string correo, bool yaExiste)
         {
             using var sesion = new Sesion();
             Settings.EstadoRegistro = "RegistroPasoTres";
-            Settings.CorreoUsuario = "ines@obra.example";
+            Settings.CorreoUsuario = correo;
+            if (yaExiste)
+                Sesion.Servidor.Usuarios.Add(new TicketsServer.Usuario(Sesion.Servidor.Usuarios.Count + 1, correo, "Inés Ruiz", "Inés Ruiz", correo));
             sesion.Iniciar();
 
             Assert.Contains("picker [País*] México | Colombia", sesion.Pantalla);
@@ -99,7 +103,7 @@ namespace Tickets.Tests
                 .Hacer("tap", "BtnSig.png");
 
             Assert.Equal("PreviaHome", sesion.Pagina);
-            Assert.Single(Sesion.Servidor.Usuarios, u => u.Email == "ines@obra.example" && u.Name == "Inés Ruiz");
+            Assert.Single(Sesion.Servidor.Usuarios, u => u.Email == correo && u.Name == "Inés Ruiz");
             Assert.Equal(new[] { "Inés Ruiz", "5101", "México", "6202", "Sur", "7303", "Mérida", "8404", "Obra Progreso", "8110001111", "8112223333", "ines@casa.example" },
                 new[] { Settings.Nombre, Settings.Pais, Settings.PaisTexto, Settings.Territorio, Settings.TerritorioTexto, Settings.Ciudad, Settings.CiudadTexto,
                     Settings.Centro, Settings.CentroTexto, Settings.Telefono, Settings.Celular, Settings.EmailAlternativo });

@@ -100,7 +100,9 @@ namespace Tickets.Tests
             Assert.Contains(Sesion.Servidor.Errores, e => e.MethodName == "SendIncident" && e.Message.Contains("empty title") && e.LoggedUser.StartsWith(usuario.Id + " - "));
 
             sesion.Hacer("type", "Problema/Petición", "Sin tono").Hacer("tap", "btnsiguiente.png");
-            Assert.Empty(Sesion.Servidor.Tickets.Single(t => t.Cliente == usuario.Id).Adjuntos);
+            var ticket = Sesion.Servidor.Tickets.Single(t => t.Cliente == usuario.Id);
+            Assert.Empty(ticket.Adjuntos);
+            Assert.Contains("<b>Correo:</b>noe@obra.example<br /><b>Telefono:</b>8440001111", ticket.Descripcion);
         }
 
         [Fact]
@@ -120,6 +122,17 @@ namespace Tickets.Tests
             Settings.IdInvgate = otro.Id.ToString();
             sesion.Hacer("tap", "solicitudesVerde.png");
             Assert.Contains("list\n      902 | Correo | Resuelto | 09/04\n", sesion.Pantalla + "\n");
+        }
+
+        [Fact]
+        public void SinUsuarioEnLaMesaDeAyudaMisSolicitudesAvisa()
+        {
+            using var sesion = new Sesion();
+            Registrado("eli@obra.example");
+            Settings.CorreoUsuario = "nadie@obra.example";
+            sesion.Iniciar().Hacer("tap", "solicitudes.png");
+
+            Assert.Equal("Error: Hubo un problema de conexión", sesion.Telefono.Alerts.Single());
         }
 
         [Fact]
