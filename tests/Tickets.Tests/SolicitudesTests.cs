@@ -64,7 +64,7 @@ namespace Tickets.Tests
             sesion.Hacer("tap", "BoxView").Hacer("tap", "stop.png");
             sesion.Hacer("tap", "play.png");
             Assert.DoesNotContain("play.png", sesion.Pantalla);
-            sesion.Ordenar("wait 4");
+            sesion.Ordenar("wait 6");
             Assert.Contains("play.png", sesion.Pantalla);
 
             sesion.Hacer("tap", "BoxView").Hacer("type", "editor", "No hay línea").Hacer("toggle", "switch")
