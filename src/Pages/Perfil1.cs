@@ -186,13 +186,13 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             celular.Text = Helpers.Settings.Celular;
             email.Text = Helpers.Settings.EmailAlternativo;
 
-            GetPaises();
-            
-
             //Eventos Picker 
             pais.SelectedIndexChanged += OnPaisIndexChanged;
             territorio.SelectedIndexChanged += OnTerritorioIndexChanged;
             ciudad.SelectedIndexChanged += OnCiudadIndexChanged;
+
+            // After the handlers, so a country list that arrives at once still cascades.
+            GetPaises();
 
             //Estilo Inicial
             shade.IsVisible = !shade.IsVisible;

@@ -20,7 +20,7 @@ namespace Tickets.Tests
     /// </summary>
     public sealed class Sesion : IDisposable
     {
-        public static readonly string Ajustes = Path.Combine(Path.GetTempPath(), "Tickets.Tests.settings.json");
+        public static readonly string Ajustes = Path.Combine(Path.GetTempPath(), $"Tickets.Tests.{Environment.ProcessId}.settings.json");
         public static string Raiz;
         static readonly Lazy<Almacen> servidor = new Lazy<Almacen>(() =>
         {
