@@ -36,6 +36,7 @@ namespace Tickets.Tests
         internal static void Preparar()
         {
             Environment.SetEnvironmentVariable("PLUGIN_SETTINGS_FILE", Ajustes);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => File.Delete(Ajustes);
             Raiz = RaizLibre();
             Helper.RestUrl = Raiz + "tickets/";
             Helper.UtilitiesApiUrl = Raiz + "utilities/";
