@@ -76,8 +76,9 @@ namespace Tickets.Tests
         /// <summary>The number of the first line of the screen that holds the text.</summary>
         public int Linea(string texto)
         {
-            var linea = Pantalla.Split('\n').Skip(1).FirstOrDefault(l => l.Contains(texto));
-            Assert.True(linea != null, $"'{texto}' not on the screen:\n{Pantalla}");
+            var pantalla = Pantalla;
+            var linea = pantalla.Split('\n').Skip(1).FirstOrDefault(l => l.Contains(texto));
+            Assert.True(linea != null, $"'{texto}' not on the screen:\n{pantalla}");
             return int.Parse(linea.Trim().Split(' ')[0]);
         }
 
