@@ -85,6 +85,12 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Helpers
         private const string PwdWsKey = "pwdws_key";
         private static readonly string PwdWsDefault = string.Empty;
 
+        private const string UserWsInvgateKey = "userwsinvgate_key";
+        private static readonly string UserWsInvgateDefault = string.Empty;
+
+        private const string PwdWsInvgateKey = "pwdwsinvgate_key";
+        private static readonly string PwdWsInvgateDefault = string.Empty;
+
         /// <summary>
         /// Expression-bodied, so every read and write goes through CrossSettings.Current at the
         /// moment of the call. The class holds no store reference or cached copy of any value.
@@ -241,6 +247,22 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Helpers
         {
             get => AppSettings.GetValueOrDefault(PwdWsKey, PwdWsDefault);
             set => AppSettings.AddOrUpdateValue(PwdWsKey, value);
+        }
+
+        /// <summary>
+        /// The help-desk API's user and password, kept in settings like UserWs and PwdWs rather
+        /// than in the app's code.
+        /// </summary>
+        public static string UserWsInvgate
+        {
+            get => AppSettings.GetValueOrDefault(UserWsInvgateKey, UserWsInvgateDefault);
+            set => AppSettings.AddOrUpdateValue(UserWsInvgateKey, value);
+        }
+
+        public static string PwdWsInvgate
+        {
+            get => AppSettings.GetValueOrDefault(PwdWsInvgateKey, PwdWsInvgateDefault);
+            set => AppSettings.AddOrUpdateValue(PwdWsInvgateKey, value);
         }
 
         #endregion

@@ -92,7 +92,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             // Crear client servicios Invgate
             clientInvgate = new HttpClient();
             clientInvgate.MaxResponseContentBufferSize = 256000;
-            var authValueInvgate = string.Format("{0}:{1}", "api_invgate", "<INVGATE_API_PASSWORD>"); // usuario y passw para gestion de usuarios vía api de Invgate
+            var authValueInvgate = string.Format("{0}:{1}", Settings.UserWsInvgate, Settings.PwdWsInvgate); // usuario y passw para gestion de usuarios vía api de Invgate
             var encodedValueInvgate = Convert.ToBase64String(Encoding.UTF8.GetBytes(authValueInvgate));
             clientInvgate.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", encodedValueInvgate);
 

@@ -62,7 +62,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
             // Basic authentication takes "user:password" encoded as UTF-8 and then Base64, set
             // once as a default header so every call on clientInvgate sends it.
-            var authStr = string.Format("{0}:{1}","api_invgate","YOUR_API_PASSWORD");
+            var authStr = string.Format("{0}:{1}", Helpers.Settings.UserWsInvgate, Helpers.Settings.PwdWsInvgate);
             var bytes = Encoding.UTF8.GetBytes(authStr);
             var base64Auth = Convert.ToBase64String(bytes);
             

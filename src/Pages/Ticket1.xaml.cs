@@ -43,7 +43,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         Dictionary<string, string> catCentros = new Dictionary<string, string>();
         Dictionary<string, string> customsArray = new Dictionary<string, string>();
 
-        string authData = string.Format("{0}:{1}", "<api-user>", "<api-password>");
+        string authData = string.Format("{0}:{1}", Settings.UserWsInvgate, Settings.PwdWsInvgate);
         string rootUrl = Helper.HelpDeskApiUrl;
         string selectedSolicitudItem;
         string correoUsuario = string.Empty;
@@ -122,7 +122,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             // GetAsync fail.
             clientInvgate = new HttpClient();
             clientInvgate.MaxResponseContentBufferSize = 256000;
-            string authData = string.Format("{0}:{1}", "<api-user>", "<api-password>");
+            string authData = string.Format("{0}:{1}", Settings.UserWsInvgate, Settings.PwdWsInvgate);
             string authHeaderValue = Convert.ToBase64String(Encoding.UTF8.GetBytes(authData));
             clientInvgate.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", authHeaderValue);
             ISaludos saludo = DependencyService.Get<ISaludos>();
