@@ -238,8 +238,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 {
                     await verificaUsuarioInvgate();
 
-                    // validForm is read again because existeUsuarioInvgate sets it to false when
-                    // the account cannot be created.
+                    // validForm is read again because verificaUsuarioInvgate sets it to false when
+                    // the check fails or the account cannot be created.
                     if (validForm)
                     {
                         ok.IsVisible = !ok.IsVisible; shade.IsVisible = !shade.IsVisible;
@@ -279,13 +279,22 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
         /// <summary>
         /// The shade and indicator stay on while the help-desk lookup runs, so the form cannot be
-        /// changed during the check.
+        /// changed during the check. A failed check shows the connection message and keeps the
+        /// form on this page.
         /// </summary>
         public async Task verificaUsuarioInvgate()
         {
             shade.IsVisible = true; // Activar opacidad y logo al validar registro en invgate
             indicator.IsRunning = true;
-            await existeUsuarioInvgate();
+            try
+            {
+                await existeUsuarioInvgate();
+            }
+            catch (Exception)
+            {
+                validForm = false;
+                await DisplayAlert("Error", "Hubo un problema de conexión", "OK");
+            }
             shade.IsVisible = false;// Desactivar opacidad y logo al validar registro en invgate
             indicator.IsRunning = false;
         }
@@ -294,8 +303,10 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         {
             // The lookup uses the registration e-mail kept in settings, not the alternate e-mail
             // typed on this page.
-            address = raizSwAppTickets + "user.by?email=" + correoRegistro;
+            address = raizSwAppTickets + "user.by?email=" + Uri.EscapeDataString(correoRegistro);
             response = await clientInvgate.GetAsync(address);
+            // An error status is a failed check, not a missing user.
+            response.EnsureSuccessStatusCode();
             json = response.Content.ReadAsStringAsync().Result;
             var userInvgateVerificacion = JsonConvert.DeserializeObject<UserInvgate>(json);
             // A null id means no help-desk user has this e-mail, so one is created. The e-mail
@@ -440,13 +451,13 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         }
 
         /// <summary>
-        /// Only a null value counts as missing here. Celular is optional, so it is not checked.
+        /// A null or empty value counts as missing. Celular is optional, so it is not checked.
         /// </summary>
         public bool formValido()
         {
             var retorno = true;
 
-            if (nombre.Text == null)
+            if (string.IsNullOrEmpty(nombre.Text))
             {
                 retorno = false;
             }
@@ -466,11 +477,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             {
                 retorno = false;
             }
-            else if (telefono.Text == null)
+            else if (string.IsNullOrEmpty(telefono.Text))
             {
                 retorno = false;
             }
-            else if (email.Text == null)
+            else if (string.IsNullOrEmpty(email.Text))
             {
                 retorno = false;
             }

@@ -227,6 +227,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                         }
                         else
                         {
+                            correoinvalido.Text = "Hubo un problema de conexión";
                             grid.Children.Add(correoinvalido, 1, 2);
                             Grid.SetColumnSpan(correoinvalido, 5);
                         }
@@ -395,6 +396,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         public async Task<bool> CreateRegistrationEmail(string correoUsuario)
         {
             var templateEmail = await emailService.SelectEmailTemplate(Helper.ModuleKey);
+            // A template that could not be read has no body: no code is stored or sent.
+            if (templateEmail.Body == null)
+            {
+                return false;
+            }
             templateEmail.AddressesTO = correoUsuario;
             templateEmail.ModuleKey = Helper.ModuleKey;
             int code;

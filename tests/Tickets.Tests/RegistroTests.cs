@@ -1,6 +1,11 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile;
 using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Helpers;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using Xunit;
 
 namespace Tickets.Tests
@@ -36,7 +41,20 @@ namespace Tickets.Tests
             Assert.Contains("label Correo o Dominio no válido.", sesion.Pantalla);
             Assert.Equal("RegistroPasoUno", Settings.EstadoRegistro);
 
-            sesion.Hacer("type", "Ingresa tu correo", "rosa@obra.example").TocarSiguiente("BtnSig.png");
+            var plantilla = Sesion.Servidor.Semilla["templates"][0];
+            plantilla["key"] = "ninguna";
+            try
+            {
+                sesion.Hacer("type", "Ingresa tu correo", "rosa@obra.example").TocarSiguiente("BtnSig.png");
+            }
+            finally
+            {
+                plantilla["key"] = Helper.ModuleKey;
+            }
+            Assert.Contains("label Hubo un problema de conexión", sesion.Pantalla);
+            Assert.Equal("RegistroPasoUno", Settings.EstadoRegistro);
+
+            sesion.TocarSiguiente("BtnSig.png");
             var codigo = UltimoCodigo("rosa@obra.example");
             Assert.Equal(Sesion.Servidor.Codigos["rosa@obra.example"], codigo);
             Assert.Equal("RegistroPasoDos", Settings.EstadoRegistro);
@@ -76,7 +94,7 @@ namespace Tickets.Tests
 
         [Theory]
         [InlineData("ines@obra.example", false)]
-        [InlineData("iker@obra.example", true)]
+        [InlineData("iker+obra@obra.example", true)]
         public void LosDatosCompletosRegistranAlUsuario(string correo, bool yaExiste)
         {
             using var sesion = new Sesion();
@@ -108,6 +126,44 @@ namespace Tickets.Tests
                 new[] { Settings.Nombre, Settings.Pais, Settings.PaisTexto, Settings.Territorio, Settings.TerritorioTexto, Settings.Ciudad, Settings.CiudadTexto,
                     Settings.Centro, Settings.CentroTexto, Settings.Telefono, Settings.Celular, Settings.EmailAlternativo });
             Assert.True(Settings.UsrRegistrado && Settings.TieneInfoGuardada);
+        }
+
+        [Fact]
+        public void UnFalloDeLaMesaDeAyudaNoRegistraNiDaDeAltaAlUsuario()
+        {
+            var altas = 0;
+            var raiz = Sesion.RaizLibre();
+            var constructor = WebApplication.CreateBuilder();
+            constructor.Logging.ClearProviders();
+            var mesa = constructor.Build();
+            mesa.Urls.Add(raiz);
+            mesa.Run(c =>
+            {
+                altas += c.Request.Method == "POST" ? 1 : 0;
+                c.Response.StatusCode = 401;
+                return c.Response.WriteAsync("{\"error\":\"Unauthorized\"}");
+            });
+            Task.Run(() => mesa.StartAsync()).Wait();
+
+            using var sesion = new Sesion();
+            Settings.EstadoRegistro = "RegistroPasoTres";
+            Settings.CorreoUsuario = "olga@obra.example";
+            Helper.HelpDeskApiUrl = raiz;
+            try
+            {
+                sesion.Iniciar();
+            }
+            finally
+            {
+                Helper.HelpDeskApiUrl = Sesion.Raiz + "helpdesk/";
+            }
+            sesion.Hacer("pick", "País*", "México").Hacer("pick", "Territorio*", "Sur").Hacer("pick", "Ciudad*", "Mérida")
+                .Hacer("pick", "Centro de Obra*", "Obra Progreso").Hacer("type", "Nombre*", "Olga Paz").Hacer("type", "Teléfono*", "8110001111")
+                .Hacer("type", "E-mail alternativo*", "olga@casa.example").Hacer("tap", "BtnSig.png");
+
+            Assert.Equal("Error: Hubo un problema de conexión", sesion.Telefono.Alerts.Single());
+            Assert.Equal(("Datos1", 0, ""), (sesion.Pagina, altas, Settings.Nombre));
+            Task.Run(() => mesa.StopAsync()).Wait();
         }
     }
 }
