@@ -191,9 +191,6 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             territorio.SelectedIndexChanged += OnTerritorioIndexChanged;
             ciudad.SelectedIndexChanged += OnCiudadIndexChanged;
 
-            // After the handlers, so a country list that arrives at once still cascades.
-            GetPaises();
-
             //Estilo Inicial
             shade.IsVisible = !shade.IsVisible;
             nombre.IsEnabled = !nombre.IsEnabled;
@@ -204,6 +201,10 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             telefono.IsEnabled = !telefono.IsEnabled;
             celular.IsEnabled = !celular.IsEnabled;
             email.IsEnabled = !email.IsEnabled;
+
+            // After the handlers, so a country list that arrives at once still cascades, and after
+            // the initial style, so the shade it shows covers the load.
+            GetPaises();
 
             //Navigation Bar
             Image inicio = new Image
@@ -684,6 +685,13 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 // passed as given to the service.
                 var territorios = await territoryService.SelectTerritories(int.Parse(idPais), 1);
 
+                // A reply for a country no longer chosen is dropped, so quick changes do not mix
+                // two countries' territories.
+                if (idPais != paisHash)
+                {
+                    return;
+                }
+
                 foreach (Territory territorio in territorios)
                 {
                     catTerritorios.Add(territorio.Hash.ToString(), territorio.Name);
@@ -744,6 +752,12 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 // A FormatException or ArgumentNullException from int.Parse on a null hash is
                 // caught below and shown as a connection error.
                 var ciudades = await cityService.SelectCities(int.Parse(idPais), int.Parse(idTerritorio), 1);
+
+                // As with territories, a reply for an earlier choice is dropped.
+                if (idPais != paisHash || idTerritorio != territorioHash)
+                {
+                    return;
+                }
 
                 foreach (City ciudad in ciudades)
                 {
@@ -846,6 +860,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 int indextoSelect = 0;
 
                 var centros = await centerService.SelectCenters(int.Parse(idPais), int.Parse(idTerritorio), int.Parse(idCiudad));
+
+                if (idPais != paisHash || idTerritorio != territorioHash || idCiudad != ciudadHash)
+                {
+                    return;
+                }
 
                 foreach (Center centro in centros)
                 {

@@ -466,9 +466,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
         private async System.Threading.Tasks.Task GetIdInvgate()
         {
-            // The email is added to the query without escaping, so characters such as '+' or '&'
-            // in it would change the query.
-            address = raizSwAppTickets + "user.by?email=" + correoUsuario;
+            // The email is escaped, so characters such as '+' or '&' in it keep their meaning.
+            address = raizSwAppTickets + "user.by?email=" + Uri.EscapeDataString(correoUsuario);
 
             // The status code is not checked, so an error body is still handed to the JSON parser.
             response = await clientInvgate.GetAsync(address);

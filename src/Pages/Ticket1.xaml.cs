@@ -450,8 +450,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             govbtn.GestureRecognizers.Add(govTap);
 
 
-            // The "Ok" message restores the play controls when playback ends. Each tap subscribes
-            // again with the same subscriber and message.
+            // The "Ok" message restores the play controls when playback ends. Each tap replaces the
+            // previous subscription, so one handler runs per playback.
             var playTap = new TapGestureRecognizer();
             playTap.Tapped += (object sender, EventArgs e) =>
             {
@@ -462,6 +462,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     borrarsonido.IsVisible = false;
                     iconstop2.IsVisible = true;
                 }
+                MessagingCenter.Unsubscribe<IGrabadora>(this, "Ok");
                 MessagingCenter.Subscribe<IGrabadora>(this, "Ok", (enviador) =>
                 {
                     iconplay.IsVisible = true;
@@ -721,7 +722,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             };
 
             // This fades the popup and then hides the overlays before going to the request list.
-            // The popup opacity stays at 0 afterwards.
+            // The hidden popup gets its opacity back for the next request.
             SContinuar.Clicked += async (object sender, EventArgs e) =>
             {
                 await SEnviada.FadeTo(0, 100);
@@ -729,6 +730,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 SContinuar.IsVisible = !SContinuar.IsVisible;
                 shadeDark.IsVisible = !shadeDark.IsVisible;
                 SEnviada.IsVisible = !SEnviada.IsVisible;
+                SEnviada.Opacity = 1;
                 await Navigation.PushModalAsync(new Solicitudes1());
             };
 
@@ -839,12 +841,12 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
         /// <summary>
         /// This looks up the ticketing user by the signed-in email and caches the id both in the
-        /// field and in Settings. The email is appended to the query without URL encoding. A null
-        /// deserialization result would throw when reading id.
+        /// field and in Settings. The email is escaped for the query. A null deserialization
+        /// result would throw when reading id.
         /// </summary>
         async Task GetIdInvgate()
         {
-            address = raizSwAppTickets + "user.by?email=" + correoUsuario;
+            address = raizSwAppTickets + "user.by?email=" + Uri.EscapeDataString(correoUsuario);
             response = await clientInvgate.GetAsync(address);
             json = response.Content.ReadAsStringAsync().Result;
             UserInvgate user = JsonConvert.DeserializeObject<UserInvgate>(json);
@@ -894,6 +896,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             }
             catch (Exception e)
             {
+                shade.IsVisible = false;
+                indicator.IsRunning = false;
                 await DisplayAlert("Error", "Hubo un problema de conexión", "OK");
                 e.ToString();
             }
@@ -1041,7 +1045,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             string url = rootUrl + "incident";
             string fileFoto = rutaFotoTomada;
 
-            client = new HttpClient();
+            client = client ?? new HttpClient();
             var authHeaderValue = Convert.ToBase64String(Encoding.UTF8.GetBytes(authData));
             client.DefaultRequestHeaders.Authorization =
                 new AuthenticationHeaderValue("Basic", authHeaderValue);
@@ -1070,83 +1074,93 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             var priorityID = new StringContent("2");
             var creatorID = new StringContent("1");
             var title = new StringContent(asunto.Text);
-            // The customer id is fetched only once per page instance. After the first lookup it is
-            // reused from the field for later submissions.
-            if (string.IsNullOrEmpty(idInvgate))
+            try
             {
-                await GetIdInvgate();
-            }
-            var customerID = new StringContent(idInvgate);
-            HttpResponseMessage response;
-
-            // The photo is attached only when a path was stored and the platform byte reader
-            // returned data. A failed read leaves the ticket without the photo instead of stopping
-            // the send.
-            if (fileFoto != null)
-            {
-                byte[] photoArray = miBytes.ReadAllBytes(fileFoto);
-                if (photoArray != null)
+                // The customer id is fetched only once per page instance. After the first lookup it is
+                // reused from the field for later submissions.
+                if (string.IsNullOrEmpty(idInvgate))
                 {
-                    ByteArrayContent bytesFoto = new ByteArrayContent(photoArray);
-                    // Both attachments go under the same "attachments[]" name, so the service
-                    // receives them as one array. The file names are fixed and do not depend on
-                    // the captured file.
-                    content.Add(bytesFoto, "attachments[]", "FotoIncidente.jpg");
+                    await GetIdInvgate();
+                }
+                var customerID = new StringContent(idInvgate);
+                HttpResponseMessage response;
+
+                // The photo is attached only when a path was stored and the platform byte reader
+                // returned data. A failed read leaves the ticket without the photo instead of stopping
+                // the send.
+                if (fileFoto != null)
+                {
+                    byte[] photoArray = miBytes.ReadAllBytes(fileFoto);
+                    if (photoArray != null)
+                    {
+                        ByteArrayContent bytesFoto = new ByteArrayContent(photoArray);
+                        // Both attachments go under the same "attachments[]" name, so the service
+                        // receives them as one array. The file names are fixed and do not depend on
+                        // the captured file.
+                        content.Add(bytesFoto, "attachments[]", "FotoIncidente.jpg");
+                    }
+                }
+                // upbytesSonido is set only in Detener after a recording stops, and it is cleared by
+                // the delete tap. So a recording that was started but never stopped is not sent.
+                if (upbytesSonido != null)
+                {
+                    ByteArrayContent bytesSonido = new ByteArrayContent(upbytesSonido);
+                    content.Add(bytesSonido, "attachments[]", "SonidoIncidente.wav");
+                }
+
+                content.Add(categoryID, "category_id");
+                content.Add(description, "description");
+                content.Add(typeID, "type_id");
+                content.Add(priorityID, "priority_id");
+                content.Add(creatorID, "creator_id");
+                content.Add(title, "title");
+                content.Add(customerID, "customer_id");
+
+
+
+                response = await client.PostAsync(url, content);
+
+
+                // Only 200 counts as success. Any other status, including other 2xx codes, is logged
+                // and reported as "Error".
+                if (response.StatusCode == HttpStatusCode.OK)
+                {
+                    responsestr = response.Content.ReadAsStringAsync().Result;
+                    TicketGenerado respuesta = JsonConvert.DeserializeObject<TicketGenerado>(responsestr);
+                    IdSolicitudEnviada = respuesta.request_id;
+
+
+                    tituloPopUp.Text = "¡LA SOLICITUD #" + IdSolicitudEnviada + "\nSE ENVIÓ CORRECTAMENTE!";
+
+
+                    // The location custom fields are sent one after another, and only after the ticket
+                    // exists, because each call needs the returned request id. Their responses are not
+                    // checked, so a field the API refuses does not turn the submission into an error.
+                    var pais = await subirCustoms(IdSolicitudEnviada, idInvgate, "11", savedPaisHash);
+                    var territorio = await subirCustoms(IdSolicitudEnviada, idInvgate, "12", savedTerritorioHash);
+                    var ciudad = await subirCustoms(IdSolicitudEnviada, idInvgate, "13", savedCiudadHash);
+                    var centro = await subirCustoms(IdSolicitudEnviada, idInvgate, "14", savedCentroHash);
+                    mensajePopUp.Text = "Uno de nuestros expertos de soporte se pondrá en contacto.";
+                }
+                else
+                {
+                    responsestr = "Error";
+                    ErrorLog error = new ErrorLog(new System.Exception(await response.Content.ReadAsStringAsync()), "SendIncident");
+                    error.LoggedUser = idInvgate.ToString() + " - " + nombreUsuario;
+                    await errorService.InsertError(error);
+                
                 }
             }
-            // upbytesSonido is set only in Detener after a recording stops, and it is cleared by
-            // the delete tap. So a recording that was started but never stopped is not sent.
-            if (upbytesSonido != null)
+            catch (Exception ex)
             {
-                ByteArrayContent bytesSonido = new ByteArrayContent(upbytesSonido);
-                content.Add(bytesSonido, "attachments[]", "SonidoIncidente.wav");
-            }
-
-            content.Add(categoryID, "category_id");
-            content.Add(description, "description");
-            content.Add(typeID, "type_id");
-            content.Add(priorityID, "priority_id");
-            content.Add(creatorID, "creator_id");
-            content.Add(title, "title");
-            content.Add(customerID, "customer_id");
-
-
-
-            response = await client.PostAsync(url, content);
-
-
-            // Only 200 counts as success. Any other status, including other 2xx codes, is logged
-            // and reported as "Error".
-            if (response.StatusCode == HttpStatusCode.OK)
-            {
-                responsestr = response.Content.ReadAsStringAsync().Result;
-                TicketGenerado respuesta = JsonConvert.DeserializeObject<TicketGenerado>(responsestr);
-                IdSolicitudEnviada = respuesta.request_id;
-
-
-                tituloPopUp.Text = "¡LA SOLICITUD #" + IdSolicitudEnviada + "\nSE ENVIÓ CORRECTAMENTE!";
-
-
-                // The location custom fields are sent one after another, and only after the ticket
-                // exists, because each call needs the returned request id. Their responses are not
-                // checked, so a failed field does not turn the submission into an error.
-                var pais = await subirCustoms(IdSolicitudEnviada, idInvgate, "11", savedPaisHash);
-                var territorio = await subirCustoms(IdSolicitudEnviada, idInvgate, "12", savedTerritorioHash);
-                var ciudad = await subirCustoms(IdSolicitudEnviada, idInvgate, "13", savedCiudadHash);
-                var centro = await subirCustoms(IdSolicitudEnviada, idInvgate, "14", savedCentroHash);
-                mensajePopUp.Text = "Uno de nuestros expertos de soporte se pondrá en contacto.";
-            }
-            else
-            {
+                // A failed lookup, post or reply is logged and reported like a refused request.
                 responsestr = "Error";
-                ErrorLog error = new ErrorLog(new System.Exception(await response.Content.ReadAsStringAsync()), "SendIncident");
-                error.LoggedUser = idInvgate.ToString() + " - " + nombreUsuario;
+                ErrorLog error = new ErrorLog(ex, "SendIncident");
+                error.LoggedUser = idInvgate + " - " + nombreUsuario;
                 await errorService.InsertError(error);
-                
             }
 
-            // This restores the loading overlay that was toggled on at the top of the method. If
-            // an exception escapes before this point, the overlay stays visible.
+            // This restores the loading overlay that was toggled on at the top of the method.
             shade.IsVisible = !shade.IsVisible;
             indicator.IsRunning = !indicator.IsRunning;
 
@@ -1192,9 +1206,9 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
         /// <summary>
         /// The form is valid only when the subject is non-null, a request type is picked, and at
-        /// least one of voice note, photo or comments is present. With none of the three the count
-        /// reaches 3 and the result stays false. An empty subject string still counts as present,
-        /// because only null is tested.
+        /// least one of voice note, photo or comments is present; empty comments count as missing.
+        /// With none of the three the count reaches 3 and the result stays false. An empty subject
+        /// string still counts as present, because only null is tested there.
         /// </summary>
         public bool ValidacionFormulario()
         {
@@ -1218,7 +1232,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             {
                 faltantes = faltantes + 1;
             }
-            if (comentarios.Text == null)
+            if (string.IsNullOrEmpty(comentarios.Text))
             {
                 faltantes = faltantes + 1;
             }

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile;
 using MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Helpers;
 using TicketsServer;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Tickets.Tests
@@ -52,7 +54,7 @@ namespace Tickets.Tests
         public void UnaSolicitudCompletaLlegaConSusAdjuntosYCampos()
         {
             using var sesion = new Sesion();
-            var usuario = Registrado("leo@obra.example");
+            var usuario = Registrado("leo+obra@obra.example");
             sesion.Iniciar().Hacer("tap", "ClickPrevia.png");
             Assert.Contains("picker [Tipo de solicitud] Equipo de cómputo | Acceso a sistemas | Telefonía\n", sesion.Pantalla + "\n");
 
@@ -106,6 +108,27 @@ namespace Tickets.Tests
         }
 
         [Fact]
+        public void SinMesaDeAyudaLaSolicitudQuedaEnLaBitacora()
+        {
+            using var sesion = new Sesion();
+            Registrado("ian@obra.example");
+            Helper.HelpDeskApiUrl = Sesion.RaizLibre();
+            try
+            {
+                sesion.Iniciar().Hacer("tap", "ClickPrevia.png");
+            }
+            finally
+            {
+                Helper.HelpDeskApiUrl = Sesion.Raiz + "helpdesk/";
+            }
+            sesion.Hacer("type", "Problema/Petición", "Sin red").Hacer("pick", "Tipo de solicitud", "Telefonía").Hacer("type", "editor", "Sin tono")
+                .Hacer("tap", "btnsiguiente.png");
+
+            Assert.Equal("Error: Favor de enviar la solicitud de nuevo.", sesion.Telefono.Alerts.Single());
+            Assert.Contains(Sesion.Servidor.Errores, e => e.MethodName == "SendIncident" && e.LoggedUser == " - Leo Díaz");
+        }
+
+        [Fact]
         public void MisSolicitudesListaLasDelUsuario()
         {
             using var sesion = new Sesion();
@@ -145,7 +168,13 @@ namespace Tickets.Tests
                 "= México", "= Norte", "= Saltillo", "= Obra Derramadero" })
                 Assert.Contains(dato, sesion.Pantalla);
 
-            sesion.Hacer("tap", "btnEditar.png").Hacer("type", "Teléfono*", "8440009999").Hacer("pick", "Ciudad*", "Monterrey")
+            sesion.Hacer("tap", "btnEditar.png");
+            var pais = sesion.Telefono.Views().OfType<Picker>().First(p => p.Title == "País*");
+            sesion.Telefono.Loop.Post(_ => { pais.SelectedIndex = 1; pais.SelectedIndex = 0; }, null);
+            sesion.Telefono.Loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Contains("picker [Territorio*] Norte | Sur = Norte\n", sesion.Pantalla + "\n");
+
+            sesion.Hacer("type", "Teléfono*", "8440009999").Hacer("pick", "Ciudad*", "Monterrey")
                 .Hacer("pick", "Centro de Obra*", "Obra Valle").Hacer("tap", "btnGuardar.png");
             Assert.Equal("PreviaHome", sesion.Pagina);
             Assert.Equal(("8440009999", "7301", "Monterrey", "8402", "Obra Valle"),
