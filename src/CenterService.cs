@@ -50,7 +50,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
-
+                await new ErrorService().InsertError(new ErrorLog(ex, "SelectCenters"));
             }
             return centers;
         }

@@ -48,7 +48,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
-
+                await new ErrorService().InsertError(new ErrorLog(ex, "SelectCountries"));
             }
             return countries;
         }

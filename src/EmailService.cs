@@ -51,7 +51,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
-
+                await new ErrorService().InsertError(new ErrorLog(ex, "SelectEmailTemplate"));
             }
             return email;
         }
@@ -74,6 +74,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
+                await new ErrorService().InsertError(new ErrorLog(ex, "InsertEmail"));
             }
 
             return result;

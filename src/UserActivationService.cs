@@ -48,6 +48,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
+                await new ErrorService().InsertError(new ErrorLog(ex, "ValidateUserActivationCode"));
             }
 
             return result;
@@ -77,6 +78,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
+                await new ErrorService().InsertError(new ErrorLog(ex, "InsertUserActivation"));
             }
 
             return result;

@@ -47,7 +47,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
-
+                await new ErrorService().InsertError(new ErrorLog(ex, "SelectUserCategories"));
             }
             return userCategories;
         }

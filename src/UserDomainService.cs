@@ -45,6 +45,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
             }
             catch (Exception ex)
             {
+                await new ErrorService().InsertError(new ErrorLog(ex, "ValidateUserDomainEmail"));
             }
 
             return result;
