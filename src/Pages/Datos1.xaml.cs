@@ -100,7 +100,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             // it on.
             shade.IsVisible = !shade.IsVisible;
 
-            Image logo = new Image
+            Image lapiz = new Image
             {
                 Source = "lapiznegro.png",
                 Scale = 0.6
@@ -164,7 +164,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 }
             };
 
-            grid.Children.Add(logo, 1, 1);
+            grid.Children.Add(lapiz, 1, 1);
             grid.Children.Add(titulo, 2, 1);
             Grid.SetColumnSpan(titulo, 3);
             grid.Children.Add(asteriscos, 1, 2);
@@ -192,7 +192,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 Content = grid
             };
 
-            Image img = new Image
+            Image logo = new Image
             {
                 Source = "logoazul.png",
                 HorizontalOptions = LayoutOptions.End
@@ -215,7 +215,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     new ColumnDefinition { Width = new GridLength(30) }
                 }
             };
-            header.Children.Add(img, 2, 1);
+            header.Children.Add(logo, 2, 1);
 
             StackLayout sl = new StackLayout
             {
@@ -227,10 +227,10 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             };
             Content = sl;
 
-            TapGestureRecognizer otro = new TapGestureRecognizer();
+            TapGestureRecognizer tapSiguiente = new TapGestureRecognizer();
             // The form is validated first, then the help-desk account is checked. Data is saved
             // and the next page opened only if both steps pass.
-            otro.Tapped += async (s, e) =>
+            tapSiguiente.Tapped += async (s, e) =>
             {
                 validForm = formValido();
 
@@ -262,7 +262,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     }
                 }
             };
-            imgbtn.GestureRecognizers.Add(otro);
+            imgbtn.GestureRecognizers.Add(tapSiguiente);
 
 
             // Traer catálogo de paises

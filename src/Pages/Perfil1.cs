@@ -225,7 +225,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 HorizontalOptions = LayoutOptions.End
             };
 
-            Grid bottomRow = new Grid
+            Grid navigationBar = new Grid
             {
                 BackgroundColor = Color.FromHex("#343434"),
                 RowDefinitions =
@@ -242,9 +242,9 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 }
             };
 
-            bottomRow.Children.Add(solicitudes, 2, 0);
-            bottomRow.Children.Add(perfil, 3, 0);
-            bottomRow.Children.Add(inicio, 1, 0);
+            navigationBar.Children.Add(solicitudes, 2, 0);
+            navigationBar.Children.Add(perfil, 3, 0);
+            navigationBar.Children.Add(inicio, 1, 0);
 
             var tapGestureRecognizerHome = new TapGestureRecognizer();
             tapGestureRecognizerHome.Tapped += (s, e) => {
@@ -460,7 +460,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
             Content = new StackLayout() {
                 Children = {
-                    bottomRow,
+                    navigationBar,
                     scroll
                 }
             };
@@ -608,11 +608,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
                 var paises = await countryService.SelectCountries(1);
 
-                foreach (Country pais in paises)
+                foreach (Country item in paises)
                 {
                     // The dictionary maps hash to display name. A duplicate hash in the response
                     // throws, and the catch turns it into the connection error alert.
-                    catPaises.Add(pais.Hash.ToString(), pais.Name);
+                    catPaises.Add(item.Hash.ToString(), item.Name);
                 }
 
                 if (savedPais != null)
@@ -692,9 +692,9 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     return;
                 }
 
-                foreach (Territory territorio in territorios)
+                foreach (Territory item in territorios)
                 {
-                    catTerritorios.Add(territorio.Hash.ToString(), territorio.Name);
+                    catTerritorios.Add(item.Hash.ToString(), item.Name);
                 }
 
                 if(savedTerritorio != null)
@@ -759,9 +759,9 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     return;
                 }
 
-                foreach (City ciudad in ciudades)
+                foreach (City item in ciudades)
                 {
-                    catCiudades.Add(ciudad.Hash.ToString(), ciudad.Name);
+                    catCiudades.Add(item.Hash.ToString(), item.Name);
                 }
 
                 if(savedCiudad != null)
@@ -866,9 +866,9 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     return;
                 }
 
-                foreach (Center centro in centros)
+                foreach (Center item in centros)
                 {
-                    catCentros.Add(centro.Hash.ToString(), centro.Name);
+                    catCentros.Add(item.Hash.ToString(), item.Name);
                 }
 
                 if (savedCentro != null)

@@ -143,7 +143,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 FontSize = 12
             };
 
-            Label ffecha = new Label
+            Label fecha = new Label
             {
                 Text = "DD/MM",
                 TextColor = Color.White,
@@ -154,7 +154,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             gridlabels.Children.Add(id, 0, 0);
             gridlabels.Children.Add(titulo, 1, 0);
             gridlabels.Children.Add(estado, 2, 0);
-            gridlabels.Children.Add(ffecha, 3, 0);
+            gridlabels.Children.Add(fecha, 3, 0);
             gridlabels.BackgroundColor = Color.FromHex("#7fc41b");
 
             Grid grid = new Grid();
@@ -399,17 +399,17 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     lid.SetBinding(Label.TextProperty, "ID");
                     lid.HorizontalOptions = LayoutOptions.Center;
                     lid.FontSize = 12;
-                    Label ltipo = new Label();
-                    ltipo.SetBinding(Label.TextProperty, "ASUNTO");
-                    ltipo.FontSize = 12;
                     Label lasunto = new Label();
-                    lasunto.SetBinding(Label.TextProperty, "STATUS");
-                    lasunto.HorizontalOptions = LayoutOptions.Center;
+                    lasunto.SetBinding(Label.TextProperty, "ASUNTO");
                     lasunto.FontSize = 12;
                     Label lestado = new Label();
-                    lestado.SetBinding(Label.TextProperty, "FECHA");
+                    lestado.SetBinding(Label.TextProperty, "STATUS");
                     lestado.HorizontalOptions = LayoutOptions.Center;
                     lestado.FontSize = 12;
+                    Label lfecha = new Label();
+                    lfecha.SetBinding(Label.TextProperty, "FECHA");
+                    lfecha.HorizontalOptions = LayoutOptions.Center;
+                    lfecha.FontSize = 12;
 
                     // The 2:3:2:2 column widths must stay equal to the header grid's widths so the
                     // cells line up under their titles.
@@ -429,11 +429,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     };
 
                     glabels.Children.Add(lid, 0, 0);
-                    glabels.Children.Add(ltipo, 1, 0);
-                    glabels.Children.Add(lasunto, 2, 0);
-                    glabels.Children.Add(lestado, 3, 0);
+                    glabels.Children.Add(lasunto, 1, 0);
+                    glabels.Children.Add(lestado, 2, 0);
+                    glabels.Children.Add(lfecha, 3, 0);
 
-                    ViewCell vcCuentas = new ViewCell
+                    ViewCell vcSolicitud = new ViewCell
                     {
                         View = new StackLayout
                         {
@@ -444,7 +444,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                         }
                     };
 
-                    return vcCuentas;
+                    return vcSolicitud;
 
                 });
                 tabla.ItemTemplate = ddt;

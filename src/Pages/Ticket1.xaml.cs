@@ -27,10 +27,10 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         IGrabadora miGrabacion = DependencyService.Get<IGrabadora>();
         IErrorService errorService = DependencyService.Get<IErrorService>();
         /// <summary>
-        /// x is the stop flag shared between the recording animation in grabar and the stop tap.
-        /// The value 1 ends the animation.
+        /// grabacionDetenida is the stop flag shared between the recording animation in grabar and
+        /// the stop tap. The value 1 ends the animation.
         /// </summary>
-        int x;
+        int grabacionDetenida;
         HttpClient client;
         HttpClient clientSolicitudes;
         string rutaFotoTomada;
@@ -416,10 +416,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
 
             var stopTap = new TapGestureRecognizer();
-            // Setting x to 1 before Detener ends the progress animation loop started in grabar.
+            // Setting grabacionDetenida to 1 before Detener ends the progress animation loop started
+            // in grabar.
             stopTap.Tapped += (object sender, EventArgs e) =>
             {
-                x = 1;
+                grabacionDetenida = 1;
                 Detener();
                 acorrecto.IsVisible = !acorrecto.IsVisible;
                 iconstop.IsVisible = !iconstop.IsVisible;
@@ -801,17 +802,18 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         }
 
         /// <summary>
-        /// This animates the recording bar until Detener sets x to 1. The loop only checks x
-        /// between animation pairs, so stopping takes effect after the current cycle, within
-        /// roughly 750 ms. Calling it again resets x to 0, which keeps any earlier loop running as
-        /// well.
+        /// This animates the recording bar until the stop tap sets grabacionDetenida to 1. The loop
+        /// only checks grabacionDetenida between animation pairs, so stopping takes effect after
+        /// the current cycle, within roughly 750 ms. Calling it again resets grabacionDetenida to
+        /// 0, which keeps any earlier loop running as well.
         /// </summary>
         public async void grabar(ProgressBar grabando, Image ok)
         {
-            x = 0;
+            grabacionDetenida = 0;
             await grabando.ProgressTo(0.8, 600, Easing.SpringIn);
-            // x is shared with the stop tap. Setting x = 1 there is the only way this loop ends.
-            while (x != 1)
+            // grabacionDetenida is shared with the stop tap. Setting it to 1 there is the only way
+            // this loop ends.
+            while (grabacionDetenida != 1)
             {
                 await grabando.ProgressTo(0.4, 300, Easing.SpringOut);
                 await grabando.ProgressTo(0.8, 450, Easing.SpringIn);
@@ -1181,12 +1183,12 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         {
             MultipartFormDataContent content = new MultipartFormDataContent();
 
-            var pais = new StringContent(idInvgate);
-            var tipoPais = new StringContent(campo);
+            var autor = new StringContent(idInvgate);
+            var tipoCampo = new StringContent(campo);
             var idSolicitud = new StringContent(IdSolicitudEnviada);
             var valor = new StringContent(valorCampo);
-            content.Add(pais, "author_id");
-            content.Add(tipoPais, "custom_field_uid");
+            content.Add(autor, "author_id");
+            content.Add(tipoCampo, "custom_field_uid");
             // The value goes in as the first element of a form array, "values[0]", because each
             // call sends exactly one value.
             content.Add(valor, "values[0]");
