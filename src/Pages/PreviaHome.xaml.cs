@@ -13,65 +13,65 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
     public PreviaHome()
     {
 
-Image image = new Image      
+Image logoPrevia = new Image      
 {         
    Source = "LogoPrevia.png", 
    Scale = 0.5 
   }; 
 
-Image img2 = new Image      
+Image enviaPrevia = new Image      
 {          
    Source = "EnviaPrevia.png" 
   }; 
 
- Image img3 = new Image       
+ Image clickPrevia = new Image       
 {                  Source = "ClickPrevia.png" 
   }; 
-  Image img4 = new Image       
+  Image solicitudes = new Image       
 {                  Source = "solicitudes.png", 
   HorizontalOptions= LayoutOptions.Center
   }; 
-  Image img5 = new Image       
+  Image perfil = new Image       
 {                  Source = "perfil.png", 
   HorizontalOptions= LayoutOptions.End
   }; 
-  Image img6 = new Image       
+  Image home = new Image       
 {                  Source = "home.png", 
   HorizontalOptions= LayoutOptions.Start
   }; 
   // Each tap pushes a new modal page and never pops, so repeated taps stack pages; tapping home
   // stacks another copy of this page rather than returning to it.
-  var t1 = new TapGestureRecognizer(); 
-    t1.Tapped += (s, e) =>  
+  var goHome = new TapGestureRecognizer(); 
+    goHome.Tapped += (s, e) =>  
     { 
         Navigation.PushModalAsync(new PreviaHome()); 
     }; 
-    img6.GestureRecognizers.Add(t1); 
+    home.GestureRecognizers.Add(goHome); 
 
- var t2 = new TapGestureRecognizer(); 
-    t2.Tapped += (s, e) =>  
+ var goSolicitud = new TapGestureRecognizer(); 
+    goSolicitud.Tapped += (s, e) =>  
     { 
         Navigation.PushModalAsync(new Solicitudes1()); 
     }; 
-    img4.GestureRecognizers.Add(t2); 
+    solicitudes.GestureRecognizers.Add(goSolicitud); 
 
- var t3 = new TapGestureRecognizer(); 
-    t3.Tapped += (s, e) =>  
+ var goPerfil = new TapGestureRecognizer(); 
+    goPerfil.Tapped += (s, e) =>  
     { 
         Navigation.PushModalAsync(new Perfil1()); 
     }; 
-    img5.GestureRecognizers.Add(t3); 
+    perfil.GestureRecognizers.Add(goPerfil); 
 
 
  // Only the third picture opens the new-request form; the logo and the second picture take no
  // taps.
- var t4 = new TapGestureRecognizer(); 
-    t4.Tapped += (s, e) =>  
+ var goNuevaSolicitud = new TapGestureRecognizer(); 
+    goNuevaSolicitud.Tapped += (s, e) =>  
     { 
         Navigation.PushModalAsync(new Ticket1()); 
     }; 
     
-    img3.GestureRecognizers.Add(t4); 
+    clickPrevia.GestureRecognizers.Add(goNuevaSolicitud); 
     // Fixed 30-unit margins flank the icons; the middle width splits 1:3:3, so home gets one
     // seventh and the others three sevenths each.
     Grid grid_principal = new Grid  
@@ -91,9 +91,9 @@ Image img2 = new Image
            }, 
           
            Children = { 
-                            {img4, 2, 0 }, 
-                            {img5, 3, 0 }, 
-                            {img6, 1,0}, 
+                            {solicitudes, 2, 0 }, 
+                            {perfil, 3, 0 }, 
+                            {home, 1,0}, 
                              } 
  }; 
  // Three equal star rows give the logo and both pictures one third of the remaining height each.
@@ -111,9 +111,9 @@ Image img2 = new Image
                 new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star)}
            }, 
           Children = { 
-                            {image, 0, 0 }, 
-                            {img2, 0, 1 }, 
-                            {img3, 0,2}
+                            {logoPrevia, 0, 0 }, 
+                            {enviaPrevia, 0, 1 }, 
+                            {clickPrevia, 0,2}
                              }, 
             VerticalOptions=LayoutOptions.FillAndExpand
           }; 
@@ -136,20 +136,20 @@ Content = sl;
 /// <summary>
 /// These handlers repeat the tap navigation above and are not attached to anything here.
 /// </summary>
-void OnButtonClicked1(object s, EventArgs e) 
+void OnInicioClicked(object s, EventArgs e) 
 { 
 
         Navigation.PushModalAsync(new PreviaHome()); 
 } 
-void OnButtonClicked0(object s, EventArgs e) 
+void OnSolicitudesClicked(object s, EventArgs e) 
 {
     Navigation.PushModalAsync(new Solicitudes1()); 
 } 
-void OnButtonClicked2(object s, EventArgs e) 
+void OnPerfilClicked(object s, EventArgs e) 
 { 
         Navigation.PushModalAsync(new Perfil1()); 
 } 
-void OnButtonClicked3(object s, EventArgs e) 
+void OnNuevaSolicitudClicked(object s, EventArgs e) 
 { 
 
         Navigation.PushModalAsync(new Ticket1()); 

@@ -104,7 +104,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 IsVisible = !IsVisible,
                 HorizontalOptions = LayoutOptions.Start
             };
-            Image correo2 = new Image
+            Image sobre = new Image
             {
                 Source = "mail.png",
             };
@@ -169,7 +169,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 }
             };
 
-            grid.Children.Add(correo2, 1, 1);
+            grid.Children.Add(sobre, 1, 1);
             grid.Children.Add(correo, 2, 1);
             grid.Children.Add(llave, 1, 2);
             grid.Children.Add(codigo, 2, 2);
@@ -292,13 +292,13 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     
             };
 
-            Image out_logo = new Image
+            Image logo = new Image
             {
                 Source = "logoazul.png",
                 HorizontalOptions = LayoutOptions.End
             };
 
-            grid2.Children.Add(out_logo, 2, 1);
+            grid2.Children.Add(logo, 2, 1);
             grid2.Children.Add(lapiz, 1, 1);
             grid2.Children.Add(editar, 1, 0);
             Grid.SetRowSpan(editar, 3);
