@@ -47,7 +47,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile
                     result = true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 

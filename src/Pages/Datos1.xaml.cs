@@ -444,9 +444,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 Settings.TieneInfoGuardada = true;
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var excepcion = e.Message;
             }
         }
 
@@ -515,12 +514,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
                 await DisplayAlert("Error", "Hubo un problema de conexión", "OK");
-                var a = e.ToString();
             }
         }
 
@@ -544,9 +542,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var err = e.Message;
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
                 await DisplayAlert("Error", "Hubo un problema de conexión", "OK");
@@ -572,9 +569,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var err = e.Message;
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
                 await DisplayAlert("Error", "Hubo un problema de conexión", "OK");
@@ -600,9 +596,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var err = e.Message;
                 shade.IsVisible = false; // Desactivar opacidad y logo al validar usuario
                 indicator.IsRunning = false;
                 await DisplayAlert("Error", "Hubo un problema de conexión", "OK");

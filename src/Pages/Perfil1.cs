@@ -728,7 +728,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     indicator.IsRunning = false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 shade.IsVisible = false;
                 indicator.IsRunning = false;
@@ -793,7 +793,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     indicator.IsRunning = false;
                 }
 
-            } catch(Exception e)
+            } catch(Exception)
             {
                 shade.IsVisible = false;
                 indicator.IsRunning = false;
@@ -908,7 +908,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     indicator.IsRunning = false;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 shade.IsVisible = false;
                 indicator.IsRunning = false;

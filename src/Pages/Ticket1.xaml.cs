@@ -122,7 +122,6 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             // GetAsync fail.
             clientInvgate = new HttpClient();
             clientInvgate.MaxResponseContentBufferSize = 256000;
-            string authData = string.Format("{0}:{1}", Settings.UserWsInvgate, Settings.PwdWsInvgate);
             string authHeaderValue = Convert.ToBase64String(Encoding.UTF8.GetBytes(authData));
             clientInvgate.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", authHeaderValue);
             ISaludos saludo = DependencyService.Get<ISaludos>();
@@ -618,8 +617,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
                 if (ValidacionFormulario())
                 {
-                    string result = await SendIncident();
-                    sendIncidentResponse = result;
+                    sendIncidentResponse = await SendIncident();
 
                     if (sendIncidentResponse != "Error")
                     {
@@ -896,12 +894,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 shade.IsVisible = !shade.IsVisible;
                 indicator.IsRunning = !indicator.IsRunning;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 shade.IsVisible = false;
                 indicator.IsRunning = false;
                 await DisplayAlert("Error", "Hubo un problema de conexión", "OK");
-                e.ToString();
             }
         }
 
@@ -947,9 +944,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             {
                 miGrabacion.Grabar();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.ToString();
             }
         }
 
@@ -1138,17 +1134,17 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                     // The location custom fields are sent one after another, and only after the ticket
                     // exists, because each call needs the returned request id. Their responses are not
                     // checked, so a field the API refuses does not turn the submission into an error.
-                    var pais = await subirCustoms(IdSolicitudEnviada, idInvgate, "11", savedPaisHash);
-                    var territorio = await subirCustoms(IdSolicitudEnviada, idInvgate, "12", savedTerritorioHash);
-                    var ciudad = await subirCustoms(IdSolicitudEnviada, idInvgate, "13", savedCiudadHash);
-                    var centro = await subirCustoms(IdSolicitudEnviada, idInvgate, "14", savedCentroHash);
+                    await subirCustoms(IdSolicitudEnviada, idInvgate, "11", savedPaisHash);
+                    await subirCustoms(IdSolicitudEnviada, idInvgate, "12", savedTerritorioHash);
+                    await subirCustoms(IdSolicitudEnviada, idInvgate, "13", savedCiudadHash);
+                    await subirCustoms(IdSolicitudEnviada, idInvgate, "14", savedCentroHash);
                     mensajePopUp.Text = "Uno de nuestros expertos de soporte se pondrá en contacto.";
                 }
                 else
                 {
                     responsestr = "Error";
-                    ErrorLog error = new ErrorLog(new System.Exception(await response.Content.ReadAsStringAsync()), "SendIncident");
-                    error.LoggedUser = idInvgate.ToString() + " - " + nombreUsuario;
+                    ErrorLog error = new ErrorLog(new Exception(await response.Content.ReadAsStringAsync()), "SendIncident");
+                    error.LoggedUser = idInvgate + " - " + nombreUsuario;
                     await errorService.InsertError(error);
                 
                 }
