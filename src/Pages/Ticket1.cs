@@ -242,8 +242,8 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             var fcorrecto = new Image { Source = "okArchivo.png", Scale = 0, IsVisible = false, HorizontalOptions = LayoutOptions.End };
             var subiendobar = new ProgressBar { Progress = 0, Scale = .6, IsVisible = false };
             var pausa = new Image { Source = "pause.png", IsVisible = false };
-            var govbtn = new Image { Source = "grabar.png", IsVisible = false };
-            var sovbtn = new Image { Source = "subir.png", IsVisible = false };
+            var regrabarbtn = new Image { Source = "grabar.png", IsVisible = false };
+            var resubirbtn = new Image { Source = "subir.png", IsVisible = false };
             var NoTeGusto = new Label
             {
                 Text = "¿No te gustó el audio?",
@@ -326,15 +326,15 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             Grid.SetColumnSpan(NoTeGusto, 2);
             audioGrid.Children.Add(borrarsonido, 0, 9);
             Grid.SetColumnSpan(borrarsonido, 2);
-            audioGrid.Children.Add(govbtn, 0, 10);
-            Grid.SetColumnSpan(govbtn, 2);
+            audioGrid.Children.Add(regrabarbtn, 0, 10);
+            Grid.SetColumnSpan(regrabarbtn, 2);
             audioGrid.Children.Add(agregado, 2, 4);
             Grid.SetColumnSpan(agregado, 2);
             Grid.SetRowSpan(agregado, 4);
             audioGrid.Children.Add(borrarimagen, 2, 9);
             Grid.SetColumnSpan(borrarimagen, 2);
-            audioGrid.Children.Add(sovbtn, 2, 10);
-            Grid.SetColumnSpan(sovbtn, 2);
+            audioGrid.Children.Add(resubirbtn, 2, 10);
+            Grid.SetColumnSpan(resubirbtn, 2);
 
             audioGrid.Children.Add(grabandobar, 0, 3);
             Grid.SetColumnSpan(grabandobar, 2);
@@ -370,7 +370,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 grabandoText.IsVisible = false;
                 NoTeGusto.IsVisible = false;
                 borrarsonido.IsVisible = false;
-                govbtn.IsVisible = false;
+                regrabarbtn.IsVisible = false;
                 acorrecto.IsVisible = false;
             };
             borrarsonido.GestureRecognizers.Add(borrarsonidotap);
@@ -389,7 +389,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 subiendobar.IsVisible = false;
                 fcorrecto.IsVisible = false;
                 borrarimagen.IsVisible = false;
-                sovbtn.IsVisible = false;
+                resubirbtn.IsVisible = false;
                 agregado.IsVisible = false;
                 agregado.Source = "";
             };
@@ -423,7 +423,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 Detener();
                 acorrecto.IsVisible = !acorrecto.IsVisible;
                 iconstop.IsVisible = !iconstop.IsVisible;
-                govbtn.IsVisible = !govbtn.IsVisible;
+                regrabarbtn.IsVisible = !regrabarbtn.IsVisible;
                 borrarsonido.IsVisible = !borrarsonido.IsVisible;
                 iconplay.IsVisible = !iconplay.IsVisible;
                 grabandoText.IsVisible = !grabandoText.IsVisible;
@@ -433,21 +433,21 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
 
             // Re-recording restarts capture and the bar animation. The new bytes replace the old
             // ones only when the next stop tap runs Detener.
-            var govTap = new TapGestureRecognizer();
-            govTap.Tapped += (object sender, EventArgs e) =>
+            var regrabarTap = new TapGestureRecognizer();
+            regrabarTap.Tapped += (object sender, EventArgs e) =>
             {
                 IniciarGrabar();
                 acorrecto.Scale = 0;
                 acorrecto.IsVisible = !acorrecto.IsVisible;
                 iconstop.IsVisible = !iconstop.IsVisible;
-                govbtn.IsVisible = !govbtn.IsVisible;
+                regrabarbtn.IsVisible = !regrabarbtn.IsVisible;
                 borrarsonido.IsVisible = !borrarsonido.IsVisible;
                 iconplay.IsVisible = !iconplay.IsVisible;
                 grabar(grabandobar, acorrecto);
                 grabandoText.IsVisible = !grabandoText.IsVisible;
                 NoTeGusto.IsVisible = !NoTeGusto.IsVisible;
             };
-            govbtn.GestureRecognizers.Add(govTap);
+            regrabarbtn.GestureRecognizers.Add(regrabarTap);
 
 
             // The "Ok" message restores the play controls when playback ends. Each tap replaces the
@@ -484,7 +484,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
                 muestranos.IsVisible = !muestranos.IsVisible;
                 subiendobar.IsVisible = !subiendobar.IsVisible;
                 fcorrecto.IsVisible = !fcorrecto.IsVisible;
-                SubirFoto(subiendobar, fcorrecto, sovbtn, agregado);
+                SubirFoto(subiendobar, fcorrecto, resubirbtn, agregado);
                 agregado.IsVisible = true;
             };
             boxfoto.GestureRecognizers.Add(Cagregartap);
@@ -494,11 +494,11 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             {
                 TomaFoto(sender, e);
                 agregado.IsVisible = !agregado.IsVisible;
-                sovbtn.IsVisible = !sovbtn.IsVisible;
+                resubirbtn.IsVisible = !resubirbtn.IsVisible;
                 borrarimagen.IsVisible = !borrarimagen.IsVisible;
-                SubirFoto(subiendobar, fcorrecto, sovbtn, agregado);
+                SubirFoto(subiendobar, fcorrecto, resubirbtn, agregado);
             };
-            sovbtn.GestureRecognizers.Add(subirtap);
+            resubirbtn.GestureRecognizers.Add(subirtap);
 
 
             var datosGrid = new Grid
@@ -825,7 +825,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
         /// read and sent only in SendIncident. It toggles the thumbnail, re-upload button and
         /// delete icon, so its effect depends on their state before the call.
         /// </summary>
-        public async void SubirFoto(ProgressBar subiendo, Image ok, Image sovbtn, Image agregado)
+        public async void SubirFoto(ProgressBar subiendo, Image ok, Image resubirbtn, Image agregado)
         {
             ok.Scale = 0;
             subiendo.Progress = 0;
@@ -833,7 +833,7 @@ namespace MELRAVEX.WELLEVIO.Administration.Tickets.Mobile.Pages
             ok.Scale = 0;
             await ok.ScaleTo(1, 200);
             agregado.IsVisible = !agregado.IsVisible;
-            sovbtn.IsVisible = !sovbtn.IsVisible;
+            resubirbtn.IsVisible = !resubirbtn.IsVisible;
             borrarimagen.IsVisible = !borrarimagen.IsVisible;
             boxfoto.IsVisible = false;
             boxfoto2.IsVisible = true;
